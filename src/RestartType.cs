@@ -1,0 +1,7 @@
+public enum RestartType
+{
+	RT_Start,
+	RT_Gameplay,
+	RT_Levels,
+	RT_Skins,
+}

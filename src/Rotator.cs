@@ -1,0 +1,7 @@
+public class Rotator : Level
+{
+	public void Pecked()
+	{
+		spin = -spin;
+	}
+}
