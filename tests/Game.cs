@@ -50,7 +50,7 @@ public class Game
 		return Run("start", "click Gameplay.SetLevelNumber " + levelNumber, "click Gameplay.Play", "wait 0.5", "tap", "wait 0.55");
 	}
 
-	protected Seed Seed(string name)
+	protected Seed FindSeed(string name)
 	{
 		return level.GetAllSeeds().First(s => s.gameObject.name == name);
 	}
@@ -58,8 +58,17 @@ public class Game
 	// Waits until the seed is under the hen's beak, then pecks it with a tap.
 	protected string PeckAt(string name)
 	{
-		WaitUnder(Seed(name).transform);
+		WaitUnder(FindSeed(name).transform);
 		return Run("tap");
+	}
+
+	protected void PeckHullOff()
+	{
+		foreach (string piece in new[] { "Hull@80", "Hull@70" })
+		{
+			WaitUnder(Scene.Find(piece).First().transform);
+			Run("tap");
+		}
 	}
 
 	protected void WaitUnder(Transform target)
