@@ -50,7 +50,7 @@ public static class Program
 				Player.Frame();
 				break;
 			default:
-				return "commands: tap [x y], space, wait SECONDS, click NAME.METHOD [ARG], quit";
+				return "unknown command";
 		}
 		return Status();
 	}

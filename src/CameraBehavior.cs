@@ -22,23 +22,19 @@ public class CameraBehavior : BaseSceneManager<CameraBehavior>
 
 	public void Shake()
 	{
-		StartCoroutine(KickCoroutine(() => new Vector3(Random.Range(-kickSize, kickSize), Random.Range(-kickSize, kickSize), 0f)));
+		Push(Random.Range(0, 360));
 	}
 
+	// Moves the camera that way for a moment, then back to where it rests.
 	public void Push(float angle)
 	{
-		Vector3 offset = new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad), 0f) * kickSize;
-		StartCoroutine(KickCoroutine(() => offset));
+		StartCoroutine(PushCoroutine(new Vector3(Mathf.Cos(angle * Mathf.Deg2Rad), Mathf.Sin(angle * Mathf.Deg2Rad), 0f) * kickSize));
 	}
 
-	// Moves the camera by the offset for a moment, then back to where it rests.
-	private IEnumerator KickCoroutine(System.Func<Vector3> offset)
+	private IEnumerator PushCoroutine(Vector3 offset)
 	{
-		for (float timer = 0f; timer < kickLength; timer += Time.deltaTime)
-		{
-			transform.position = restPosition + offset();
-			yield return null;
-		}
+		transform.position = restPosition + offset;
+		yield return new WaitForSeconds(kickLength);
 		transform.position = restPosition;
 	}
 

@@ -173,7 +173,7 @@ public class Level : MonoBehaviour
 		{
 			Vector3 offset = seed.transform.position - laser.transform.position;
 			if (seed != laser && IsOnTheFruit(seed) &&
-			    Mathf.Abs(direction.x * offset.y - direction.y * offset.x) / direction.magnitude < seedsWidth)
+			    System.Math.Abs(direction.x * offset.y - direction.y * offset.x) / direction.magnitude < seedsWidth)
 			{
 				Blast(seed);
 			}

@@ -18,7 +18,6 @@ public class Game
 		PlayerPrefs.DeleteAll();
 	}
 
-	// Runs the commands and returns what the host printed for them.
 	protected static string Run(params string[] commands)
 	{
 		TextWriter console = Console.Out;

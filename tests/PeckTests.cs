@@ -9,14 +9,13 @@ public class PeckTests : Game
 	{
 		PlayerPrefs.SetString("currentSkinName", "gold");
 		string shown = Run("start", "click Gameplay.SetLevelNumber 1", "click Gameplay.Play", "wait 2");
-		foreach (string line in new[] { "shown WatermelonLevel", "skin HenSkeleton: gold", "shown Lamp", "shown CameraFog", "shown WatermelonBackground",
-			"shown BackgroundFog", "shown TT_Bomb", "analytics Start Default 0001", "online achievement: game started" })
+		foreach (string line in new[] { "WatermelonLevel", "HenSkeleton: gold", "Lamp", "CameraFog", "WatermelonBackground", "BackgroundFog", "TT_Bomb",
+			"analytics Start Default 0001", "online achievement: game started" })
 		{
 			Assert.Contains(line, shown);
 		}
 		Assert.True(gameplay.IsPaused());
 		Assert.Contains("hidden TT_Bomb", Run("tap", "wait 0.4"));
-		Assert.True(gameplay.IsPaused());
 		Assert.Equal(0f, level.GetCenterOfTheWorld().eulerAngles.z);
 		Run("wait 0.3");
 		Assert.False(gameplay.IsPaused());

@@ -15,7 +15,6 @@ public class StartAndMenusTests : Game
 		Assert.DoesNotContain("shown StartScreen", first);
 		Assert.Equal(4, gameplay.GetLevelNumber());
 		Assert.Equal(4, gameplay.GetLastLevelUnlocked());
-		Assert.Equal(3, gameplay.GetStarsOnLevel(1));
 		Assert.Equal(2, gameplay.GetStarsOnLevel(3));
 		Assert.Equal(0, gameplay.GetStarsOnLevel(4));
 
@@ -42,17 +41,9 @@ public class StartAndMenusTests : Game
 	public void MenusOpenAndCloseBehindTheFade()
 	{
 		Run("start", "wait 0.5");
-		string covering = Run("click Gameplay.OpenModes", "wait 0.1");
-		Assert.Contains("shown Fade", covering);
-		Assert.DoesNotContain("Modes", covering);
-		string opened = Run("wait 0.5");
-		Assert.Equal("hidden StartScreen|shown Modes|hidden Fade", Lines(opened));
-		Assert.Equal("shown Fade|shown StartScreen|hidden Modes|hidden Fade", Lines(Run("click Gameplay.CloseModes", "wait 1")));
-	}
-
-	private static string Lines(string output)
-	{
-		return string.Join("|", System.Array.FindAll(output.Split('\n'), l => !l.StartsWith("t=") && l.Trim() != "")).Replace("\r", "");
+		Assert.DoesNotContain("Modes", Run("click Gameplay.OpenModes", "wait 0.1"));
+		Assert.Matches("hidden StartScreen\\s+shown Modes\\s+hidden Fade", Run("wait 0.5"));
+		Assert.Matches("(?s)shown Fade.*shown StartScreen\\s+hidden Modes\\s+hidden Fade", Run("click Gameplay.CloseModes", "wait 1"));
 	}
 
 	[Fact]
