@@ -666,6 +666,11 @@ public class Gameplay : BaseSceneManager<Gameplay>
 		{
 			currentLevel.ShrinkFruit(nearestSeed);
             
+			if (isUFOInTheSky)
+			{
+				StopCoroutine(ufoCoroutine);
+				FinishUFO();
+			}
 			UFO = nearestSeed.TakeUFO();
 			ufoCoroutine = StartCoroutine(LaunchUFOCoroutine());
 

@@ -1,5 +1,5 @@
-// Stand-in for the Spine runtime and its Unity plug-in (Spine, Spine.Unity): keeps and prints the animation
-// and skin that are set, as the renderer would show them.
+// Stand-in for the Spine runtime and its Unity plug-in (Spine, Spine.Unity): prints the animation and skin
+// that are set, as the renderer would show them.
 using UnityEngine;
 
 namespace Spine
@@ -8,11 +8,9 @@ namespace Spine
 	public class AnimationState
 	{
 		internal Component owner;
-		public string current;
 
 		public void SetAnimation(int trackIndex, string animationName, bool loop)
 		{
-			current = animationName;
 			Print(": " + animationName);
 		}
 
@@ -53,7 +51,6 @@ namespace Spine.Unity
 
 		public void Initialize(bool overwrite)
 		{
-			AnimationState.current = null;
 		}
 	}
 }

@@ -92,4 +92,13 @@ public class PowerTests : Game
 		Assert.Contains("particles Konfeti", ufo);
 		Assert.Single(Regex.Matches(ufo, "anim Space: disappear"));
 	}
+
+	[Fact]
+	public void ASecondUfoSendsTheFirstAway()
+	{
+		Play(2);
+		string ufo = PeckAt("UFO@60") + PeckAt("UFO@100") + Run("wait 12");
+		Assert.Equal(5, Regex.Matches(ufo, "sound UfoAttack").Count);
+		Assert.Equal(2, level.SeedsLeft());
+	}
 }
