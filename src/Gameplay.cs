@@ -459,7 +459,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 		if (fireCounter > 0)
 		{
 			Seed n_target = null;
-			float fMinDistance = BaseSceneManager<Gameplay>.Instance.currentLevel.seedsWidth;
+			float fMinDistance = currentLevel.seedsWidth;
 			
 			foreach (Seed seed in currentLevel.GetAllSeeds())
 			{
@@ -505,7 +505,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 		Time.timeScale = 0.5f;
 		freeze.gameObject.SetActive(true);
 		freezeSound.Play();
-		BaseGameManager<MusicManager>.GetInstance().SetPitch(0.8f);
+		MusicManager.GetInstance().SetPitch(0.8f);
 	}
 
 	private void FinishFreeze()
@@ -515,7 +515,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 		Time.timeScale = 1f;
 		freeze.gameObject.SetActive(false);
 		freezeSound.Stop();
-		BaseGameManager<MusicManager>.GetInstance().SetPitch(1);
+		MusicManager.GetInstance().SetPitch(1);
 	}
 
 	private void StartFire()
@@ -547,7 +547,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 	private void Attack()
 	{
 		Seed n_target = null;
-		float fMinDistance = BaseSceneManager<Gameplay>.Instance.currentLevel.seedsWidth;
+		float fMinDistance = currentLevel.seedsWidth;
 		
 		// The insect is checked before seeds; touching it ends the peck whatever seeds lie
 		// underneath.
@@ -960,7 +960,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 		currentLevelNumber = n;
 		PlayerPrefs.SetInt("currentLevelNumber", currentLevelNumber);
 		PlayerPrefs.Save();
-		BaseGameManager<MusicManager>.GetInstance().LevelStarted();
+		MusicManager.GetInstance().LevelStarted();
 	}
 
 	public void UnlockLevel(int n)
