@@ -1052,9 +1052,9 @@ public class Gameplay : BaseSceneManager<Gameplay>
 		// opened good or respawn seed, and the lag grows by 0.5 s after every shot.
 		for (int i = 0; i < 5; i++)
 		{
-			Seed skippedSeed = null;
+			Seed targetSeed = null;
 			// Loops with no time limit, one frame at a time, until a target is found.
-			while (skippedSeed == null)
+			while (targetSeed == null)
 			{
 				yield return null;
 				
@@ -1101,7 +1101,7 @@ public class Gameplay : BaseSceneManager<Gameplay>
 					float fDistance = seed.HowIsPointIn(UFO.transform.position);
 					if (fDistance < 0.5f)
 					{
-						skippedSeed = seed;
+						targetSeed = seed;
 						break;
 					}
 				}
@@ -1111,8 +1111,8 @@ public class Gameplay : BaseSceneManager<Gameplay>
 			UFO.AnimationState.AddAnimation(0, "fly", true, 0);
 			yield return new WaitForSeconds(0.15f);
 			
-			currentLevel.ShrinkFruit(skippedSeed);
-			skippedSeed.WasShoot();
+			currentLevel.ShrinkFruit(targetSeed);
+			targetSeed.WasShoot();
 			ufoAttackSound.Play();
 			currentLevel.GoodSeedEaten();
             
